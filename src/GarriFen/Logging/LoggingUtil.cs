@@ -1,0 +1,44 @@
+namespace GarriFen.Logging
+{
+    using Microsoft.Practices.EnterpriseLibrary.Logging;
+    using System.Diagnostics;
+
+    public class LoggingUtil
+    {
+        /// <summary>
+        /// 根据类别记录日志信息
+        /// </summary>
+        /// <param name="message">日志信息</param>
+        /// <param name="category">日志分类</param>
+        /// <param name="priority">日志优先级</param>
+        public static void Write(string message, string category, int priority)
+        {
+            Logger.Write(new LogEntry
+            {
+                EventId = 100,
+                Message = message,
+                Categories = { category },
+                Priority = priority
+            });
+        }
+
+        /// <summary>
+        /// 根据类别记录日志信息
+        /// </summary>
+        /// <param name="message">日志信息</param>
+        /// <param name="category">日志分类</param>
+        /// <param name="priority">日志优先级</param>
+        /// <param name="traceeventtype">日志级别</param>
+        public static void Write(string message, string category, int priority, TraceEventType traceeventtype)
+        {
+            Logger.Write(new LogEntry
+            {
+                EventId = 100,
+                Message = message,
+                Categories = { category },
+                Severity = traceeventtype,
+                Priority = priority
+            });
+        }
+    }
+}
