@@ -68,7 +68,7 @@ namespace GarriFen.Core
 					if (a is ModelDBAttribute)
 					{
 						ModelDBAttribute adb=(ModelDBAttribute)a;
-						if ((adb.MDBType & ModelDBType.Delete ) == ModelDBType.Delete )
+						if ((adb.MDBType & ModelDBOprationType.Delete ) == ModelDBOprationType.Delete )
 						{
 							fldName = adb.DelFieldName == string.Empty ? p.Name: adb.DelFieldName ;
 							paraName  = adb.DelParamName  == string.Empty ? p.Name: adb.DelParamName;
@@ -112,7 +112,7 @@ namespace GarriFen.Core
 					if (a is ModelDBAttribute)
 					{
                         ModelDBAttribute adb = (ModelDBAttribute)a;
-                        if ((adb.MDBType & ModelDBType.Insert) == ModelDBType.Insert)
+                        if ((adb.MDBType & ModelDBOprationType.Insert) == ModelDBOprationType.Insert)
                         {
                             if (sbField.Length != 0)
                             {
@@ -156,7 +156,7 @@ namespace GarriFen.Core
 					if (a is ModelDBAttribute)
 					{
 						ModelDBAttribute adb=(ModelDBAttribute)a;
-						if ((adb.MDBType & ModelDBType.Update) == ModelDBType.Update)
+						if ((adb.MDBType & ModelDBOprationType.Edit) == ModelDBOprationType.Edit)
 						{
 							fldName = adb.UpdFieldName == string.Empty ? p.Name: adb.UpdFieldName ;
 							paraName  = adb.UpdParamName  == string.Empty ? p.Name: adb.UpdParamName;

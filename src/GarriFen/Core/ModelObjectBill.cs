@@ -63,7 +63,7 @@ namespace GarriFen.Core
                         if (a is ModelDBAttribute)
                         {
                             ModelDBAttribute adb = (ModelDBAttribute)a;
-                            if ((adb.MDBType & ModelDBType.Update) == ModelDBType.Update)
+                            if ((adb.MDBType & ModelDBOprationType.Edit) == ModelDBOprationType.Edit)
                             {
                                 fldName = adb.UpdFieldName == string.Empty ? p.Name : adb.UpdFieldName;
                                 paraName = adb.UpdParamName == string.Empty ? p.Name : adb.UpdParamName;
@@ -92,7 +92,7 @@ namespace GarriFen.Core
                         if (a is ModelDBAttribute)
                         {
                             ModelDBAttribute adb = (ModelDBAttribute)a;
-                            if ((adb.MDBType & ModelDBType.Update) == ModelDBType.Update)
+                            if ((adb.MDBType & ModelDBOprationType.Edit) == ModelDBOprationType.Edit)
                             {
                                 fldName = adb.UpdFieldName == string.Empty ? p.Name : adb.UpdFieldName;
                                 paraName = adb.UpdParamName == string.Empty ? p.Name : adb.UpdParamName;

@@ -381,7 +381,7 @@ namespace GarriFen.Core
 						ModelDBAttribute adb=(ModelDBAttribute)a;
                         if (data.DbOperationType == DbOperationType.DbotIns)
                         {
-                            if ((adb.MDBType & ModelDBType.Insert) == ModelDBType.Insert)
+                            if ((adb.MDBType & ModelDBOprationType.Insert) == ModelDBOprationType.Insert)
                             {
                                 paraName = adb.InsParamName == string.Empty ? p.Name : adb.InsParamName;
                                 DbType paraType = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
@@ -390,7 +390,7 @@ namespace GarriFen.Core
                         }
                         else if (data.DbOperationType == DbOperationType.DbotUpd)
                         {
-                            if ((adb.MDBType & ModelDBType.Update) == ModelDBType.Update)
+                            if ((adb.MDBType & ModelDBOprationType.Edit) == ModelDBOprationType.Edit)
                             {
                                 paraName = adb.UpdParamName == string.Empty ? p.Name : adb.UpdParamName;
                                 DbType paraType = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
@@ -399,7 +399,7 @@ namespace GarriFen.Core
                         }
                         else
                         {
-                            if ((adb.MDBType & ModelDBType.Delete) == ModelDBType.Delete)
+                            if ((adb.MDBType & ModelDBOprationType.Delete) == ModelDBOprationType.Delete)
                             {
                                 paraName = adb.DelParamName == string.Empty ? p.Name : adb.DelParamName;
                                 DbType paraType = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);

@@ -1,0 +1,9 @@
+namespace GarriFen.Core
+{
+    /// <summary>
+    /// 实体对象接口
+    /// </summary>
+    public interface IModelObject
+    {
+    }
+}
