@@ -15,5 +15,5 @@ fi
 mariadb -e "CREATE DATABASE IF NOT EXISTS garrifen;
 CREATE USER IF NOT EXISTS 'garrifen'@'localhost' IDENTIFIED BY 'garrifen';
 GRANT ALL ON garrifen.* TO 'garrifen'@'localhost';"
-for f in src/*.sql example/*.sql tests/*.sql; do [ -f "$f" ] && mariadb garrifen <"$f"; done
-exit 0
+shopt -s nullglob
+for f in src/*.sql example/*.sql tests/*.sql; do mariadb garrifen <"$f"; done

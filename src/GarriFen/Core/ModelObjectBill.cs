@@ -350,7 +350,7 @@ namespace GarriFen.Core
             set
             {
                 string[] strs = new string[] { "0", "I", "E", "D" };
-                int count = strs.Where(s => s.Contains(value)).Count();
+                int count = strs.Where(s => s == value).Count();
                 if (count == 0)
                 {
                     throw new Exception("ModelUIStatus的值不合法!");
