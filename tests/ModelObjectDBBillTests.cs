@@ -3,15 +3,16 @@ using System.Collections.Generic;
 using System.Data;
 using GarriFen.Comm;
 using GarriFen.Core;
+using GarriFen.Example;
 using Xunit;
 
 namespace GarriFen.Tests
 {
     public class ModelObjectDBBillTests
     {
-        private static TestHead NewBill(string ywType, params int[] rowNos)
+        private static OrderHead NewBill(string ywType, params int[] rowNos)
         {
-            TestHead head = TestDb.NewBill(string.Empty, rowNos);
+            OrderHead head = TestDb.NewBill(string.Empty, rowNos);
             head.YwType = ywType;
             head.LoginUserCode = "u01";
             return head;
@@ -25,17 +26,17 @@ namespace GarriFen.Tests
         [Fact]
         public void SaveNumbersNewBillsAndHandsTheNumberToTheirBodies()
         {
-            TestHead first = NewBill("TS", 1, 2);
-            TestBody nested = new TestBody { RowNo = 3, DbOperationType = DbOperationType.DbotIns };
+            OrderHead first = NewBill("TS", 1, 2);
+            OrderBody nested = new OrderBody { RowNo = 3, DbOperationType = DbOperationType.DbotIns };
             first.BodyList[0][0].BodyList.Add(new List<ModelObjectBase> { nested });
-            TestHead second = NewBill("TS", 1);
+            OrderHead second = NewBill("TS", 1);
 
             DBResult r = new ModelObjectDBBill().Save(new List<ModelObjectBase> { first, second });
             Assert.True(r.Success, r.Message);
             Assert.StartsWith("TS", first.BillNo);
             Assert.NotEqual(first.BillNo, second.BillNo);
             Assert.Equal(first.BillNo, nested.BillNo);
-            Assert.Equal(3L, Scalar("select count(*) from t_test_body", first.BillNo));
+            Assert.Equal(3L, Scalar("select count(*) from t_order_body", first.BillNo));
             Assert.Equal("sMsSysAfterSave TS u01", Scalar("select group_concat(ProcName, ' ', YwType, ' ', UserCode) from tSysProcLog", first.BillNo));
         }
 
@@ -43,46 +44,46 @@ namespace GarriFen.Tests
         public void SaveRefusalsLeaveTheDatabaseUnchanged()
         {
             ModelObjectDBBill mdb = new ModelObjectDBBill();
-            TestHead head = NewBill("TS", 1);
+            OrderHead head = NewBill("TS", 1);
             Assert.True(mdb.Save(head).Success);
             head.DbOperationType = DbOperationType.DbotUpd;
             head.BodyList.Clear();
-            head.Memo = "first";
+            head.Customer = "first";
             Assert.True(mdb.Save(head).Success);
 
-            head.Memo = "second";
+            head.Customer = "second";
             DBResult r = mdb.Save(head);
             Assert.False(r.Success);
             Assert.Equal("数据已被其他人修改!请刷新后重试!", r.Message);
-            Assert.Equal("first", Scalar("select Memo from t_test_head", head.BillNo));
+            Assert.Equal("first", Scalar("select Customer from t_order_head", head.BillNo));
 
-            TestHead refused = NewBill("NO", 1);
+            OrderHead refused = NewBill("NO", 1);
             r = mdb.Save(refused);
             Assert.False(r.Success);
             Assert.Contains("不允许保存", r.Message);
-            Assert.Equal(0L, Scalar("select count(*) from t_test_head", refused.BillNo));
+            Assert.Equal(0L, Scalar("select count(*) from t_order_head", refused.BillNo));
         }
 
         [Fact]
         public void DeleteChecksTimeMarkAndRunsBothHooks()
         {
             ModelObjectDBBill mdb = new ModelObjectDBBill();
-            TestHead head = NewBill("TS", 1, 2);
+            OrderHead head = NewBill("TS", 1, 2);
             Assert.True(mdb.Save(head).Success);
             head.DbOperationType = DbOperationType.DbotUpd;
             head.BodyList.Clear();
             Assert.True(mdb.Save(head).Success);
-            string bodies = "delete from t_test_body where BillNo='" + head.BillNo + "'";
+            string bodies = "delete from t_order_body where BillNo='" + head.BillNo + "'";
 
             DBResult r = mdb.Delete(head, bodies);
             Assert.Equal("数据已被其他人修改!请刷新后重试!", r.Message);
-            Assert.Equal(2L, Scalar("select count(*) from t_test_body", head.BillNo));
+            Assert.Equal(2L, Scalar("select count(*) from t_order_body", head.BillNo));
 
             head.TimeMark = 1;
             r = mdb.Delete(head, bodies);
             Assert.True(r.Success, r.Message);
-            Assert.Equal(0L, Scalar("select count(*) from t_test_head", head.BillNo));
-            Assert.Equal(0L, Scalar("select count(*) from t_test_body", head.BillNo));
+            Assert.Equal(0L, Scalar("select count(*) from t_order_head", head.BillNo));
+            Assert.Equal(0L, Scalar("select count(*) from t_order_body", head.BillNo));
             Assert.Equal("sMsSysAfterSave,sMsSysAfterSave,sMsSysBeforeDelete,sMsSysAfterDelete",
                 Scalar("select group_concat(ProcName order by Id) from tSysProcLog", head.BillNo));
         }
@@ -90,7 +91,7 @@ namespace GarriFen.Tests
         [Fact]
         public void BillModelRules()
         {
-            TestHead head = new TestHead();
+            OrderHead head = new OrderHead();
             head.ModelUIStatus = "E";
             Assert.Throws<Exception>(() => head.ModelUIStatus = "X");
             Assert.Throws<Exception>(() => head.ModelUIStatus = "");

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using GarriFen.Comm;
 using GarriFen.Core;
+using GarriFen.Example;
 using GarriFen.Logging;
 using Xunit;
 
@@ -53,25 +54,25 @@ namespace GarriFen.Tests
         {
             TestDb.Clean("J1");
             ModelObjectDB mdb = new ModelObjectDB();
-            TestHead head = TestDb.NewBill("J1", 1, 2);
+            OrderHead head = TestDb.NewBill("J1", 1, 2);
             DBResult r = mdb.Save(head);
             Assert.True(r.Success, r.Message);
-            Assert.Equal(2, Count("t_test_body", "J1"));
+            Assert.Equal(2, Count("t_order_body", "J1"));
 
             head.DbOperationType = DbOperationType.DbotUpd;
-            head.Memo = "changed";
+            head.Customer = "changed";
             head.BodyList[0][0].DbOperationType = DbOperationType.DbotUpd;
-            ((TestBody)head.BodyList[0][0]).Item = "x";
+            ((OrderBody)head.BodyList[0][0]).Goods = "x";
             head.BodyList[0][1].DbOperationType = DbOperationType.DbotDel;
             r = mdb.Save(new List<ModelObjectBase> { head });
             Assert.True(r.Success, r.Message);
-            Assert.Equal("changed", TestDb.Scalar("select Memo from t_test_head where BillNo='J1'"));
-            Assert.Equal("x", TestDb.Scalar("select group_concat(Item) from t_test_body where BillNo='J1'"));
+            Assert.Equal("changed", TestDb.Scalar("select Customer from t_order_head where BillNo='J1'"));
+            Assert.Equal("x", TestDb.Scalar("select group_concat(Goods) from t_order_body where BillNo='J1'"));
 
             head.DbOperationType = DbOperationType.DbotDel;
             head.BodyList[0][0].DbOperationType = DbOperationType.DbotDel;
             Assert.True(mdb.Save(head).Success);
-            Assert.Equal(0, Count("t_test_head", "J1") + Count("t_test_body", "J1"));
+            Assert.Equal(0, Count("t_order_head", "J1") + Count("t_order_body", "J1"));
         }
 
         [Fact]
@@ -81,7 +82,7 @@ namespace GarriFen.Tests
             DBResult r = new ModelObjectDB().Save(TestDb.NewBill("J1F", 1, 1));
             Assert.False(r.Success);
             Assert.Contains("保存出现异常!", r.Message);
-            Assert.Equal(0, Count("t_test_head", "J1F"));
+            Assert.Equal(0, Count("t_order_head", "J1F"));
             Assert.Equal("没有输入任何需要修改的数据", new ModelObjectDB().Save((ModelObjectBase)null).Message);
         }
 
@@ -90,16 +91,16 @@ namespace GarriFen.Tests
         {
             TestDb.Clean("J2");
             ModelObjectDB mdb = new ModelObjectDB();
-            TestHead head = TestDb.NewBill("J2", 1);
+            OrderHead head = TestDb.NewBill("J2", 1);
             Assert.True(mdb.Save(head).Success);
 
-            DBResult r = mdb.Delete(head, "delete from t_test_body where BillNo='J2'", "delete from no_such_table");
+            DBResult r = mdb.Delete(head, "delete from t_order_body where BillNo='J2'", "delete from no_such_table");
             Assert.False(r.Success);
-            Assert.Equal(1, Count("t_test_body", "J2"));
+            Assert.Equal(1, Count("t_order_body", "J2"));
 
-            r = mdb.Delete(head, "delete from t_test_body where BillNo='J2'");
+            r = mdb.Delete(head, "delete from t_order_body where BillNo='J2'");
             Assert.True(r.Success, r.Message);
-            Assert.Equal(0, Count("t_test_head", "J2") + Count("t_test_body", "J2"));
+            Assert.Equal(0, Count("t_order_head", "J2") + Count("t_order_body", "J2"));
             Assert.Equal("没有输入任何需要修改的数据", mdb.Delete(null).Message);
         }
 
@@ -110,7 +111,7 @@ namespace GarriFen.Tests
             Assert.Equal("Insert Into t_named (f_code,Memo,Maker )  Values (@p_code,@Memo,@Maker ) ", m.GenInsertSql());
             Assert.Equal("update t_named set f_memo=@Memo where f_code=@u_code", m.GenUpdateSql());
             Assert.Throws<NotSupportedException>(() => m.GenDeleteSql());
-            Assert.Equal("delete from t_test_body where BillNo=@BillNo and RowNo=@RowNo", new TestBody().GenDeleteSql());
+            Assert.Equal("delete from t_order_body where BillNo=@BillNo and RowNo=@RowNo", new OrderBody().GenDeleteSql());
         }
 
         [Fact]
