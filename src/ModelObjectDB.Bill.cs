@@ -159,6 +159,7 @@ namespace GarriFen.Core
                             }
                         }
                     }
+                    if (mob.BodyList != null)
                     foreach (List<ModelObjectBase> moblist in mob.BodyList)
                     {
                         dbr = SaveBodyListBillNo(moblist, mobill.GetBillNoValue().ToString());
@@ -220,6 +221,7 @@ namespace GarriFen.Core
             {
                 mobill.SetPropertyValue(mobill.GetBillNoFieldName(), billNo);
             }
+            if (modeldata.BodyList != null)
             foreach (List<ModelObjectBase> moblist in modeldata.BodyList)
             {
                 dbr = SaveBodyListBillNo(moblist, billNo);

@@ -30,6 +30,7 @@ namespace GarriFen.Tests
             OrderBody nested = new OrderBody { RowNo = 3, DbOperationType = DbOperationType.DbotIns };
             first.BodyList[0][0].BodyList.Add(new List<ModelObjectBase> { nested });
             OrderHead second = NewBill("TS", 1);
+            second.BodyList[0][0].BodyList = null;
 
             DBResult r = new ModelObjectDBBill().Save(new List<ModelObjectBase> { first, second });
             Assert.True(r.Success, r.Message);
@@ -71,7 +72,7 @@ namespace GarriFen.Tests
             OrderHead head = NewBill("TS", 1, 2);
             Assert.True(mdb.Save(head).Success);
             head.DbOperationType = DbOperationType.DbotUpd;
-            head.BodyList.Clear();
+            head.BodyList = null;
             Assert.True(mdb.Save(head).Success);
             string bodies = "delete from t_order_body where BillNo='" + head.BillNo + "'";
 

@@ -55,6 +55,7 @@ namespace GarriFen.Tests
             TestDb.Clean("J1");
             ModelObjectDB mdb = new ModelObjectDB();
             OrderHead head = TestDb.NewBill("J1", 1, 2);
+            head.BodyList[0][1].BodyList = null;
             DBResult r = mdb.Save(head);
             Assert.True(r.Success, r.Message);
             Assert.Equal(2, Count("t_order_body", "J1"));

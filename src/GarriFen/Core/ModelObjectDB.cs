@@ -248,6 +248,7 @@ namespace GarriFen.Core
                             break;
                             
                     }
+                    if (mob.BodyList != null)
                     foreach (List<ModelObjectBase> ls in mob.BodyList)
                     {
                         helper =this.SaveBodyList(cmdList,db, idbConn, idbTran, ls);
