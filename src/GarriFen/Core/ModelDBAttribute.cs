@@ -15,7 +15,7 @@ namespace GarriFen.Core
         private bool _isPrimary = false;
         private ModelDBOprationType _mdbType = ModelDBOprationType.InsertEdit;
         private string _updParamName = string.Empty;
-        private string _upFielddName = string.Empty;
+        private string _updFieldName = string.Empty;
         #endregion
 
         #region 公共属性
@@ -80,8 +80,8 @@ namespace GarriFen.Core
         /// </summary>
         public String UpdFieldName
         {
-            get { return _upFielddName; }
-            set { _upFielddName = value; }
+            get { return _updFieldName; }
+            set { _updFieldName = value; }
         }
 
 

@@ -103,8 +103,6 @@ namespace GarriFen.Core
 
                                         DbType paraType = TypeConvertUtil.ConverTypeToDbType(p.PropertyType);
 
-
-                                        object ss = p.GetValue(this);
                                         db.AddInParameter(cmd, "@" + paraName, paraType, p.GetValue(this));
                                     }
                                 }
@@ -250,8 +248,8 @@ namespace GarriFen.Core
             DBResult result = new DBResult();
             result.Success = true;
             string ptypefieldname = this.GetYwTypeFieldName();
-            string yetype = Convert.ToString(this.GetPropertyValue(ptypefieldname));
-            if (string.IsNullOrEmpty(yetype))
+            string ywType = Convert.ToString(this.GetPropertyValue(ptypefieldname));
+            if (string.IsNullOrEmpty(ywType))
             {
                 result.Success = true;
                 result.Message = "不需要处理";
@@ -266,7 +264,7 @@ namespace GarriFen.Core
                 //参数在很好列,依次按以下顺序:输入,输入输出,输出,返回值
                 cmd.Parameters.Clear();
                 db.AddInParameter(cmd, "ps_BillNo", System.Data.DbType.String, this.GetPropertyValue(this.GetBillNoFieldName()).ToString());
-                db.AddInParameter(cmd, "ps_YwType", System.Data.DbType.String, yetype);
+                db.AddInParameter(cmd, "ps_YwType", System.Data.DbType.String, ywType);
 
 
                 decimal userId = 0;

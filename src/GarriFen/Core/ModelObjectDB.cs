@@ -49,7 +49,7 @@ namespace GarriFen.Core
 
 					helper.Success = true;
 					helper.Message = "数据保存成功";
-                    Logging.LoggingUtil.Write(helper.Message, "General", Logging.LoggingUtil.EmTraceEventType.TraceEventTypeInformation);
+                    Logging.LoggingUtil.Write(helper.Message, Logging.LoggingCategory.General, Logging.LoggingUtil.EmTraceEventType.TraceEventTypeInformation);
 					return helper;
 				}
 				catch(Exception e)
@@ -59,7 +59,7 @@ namespace GarriFen.Core
 					if (!(e is ModelDbException))
 						helper.Message = e.ToString();
                     
-                   Logging.LoggingUtil.Write(e.ToString(), "General", Logging.LoggingUtil.EmTraceEventType.TraceEventTypeError);
+                   Logging.LoggingUtil.Write(e.ToString(), Logging.LoggingCategory.General, Logging.LoggingUtil.EmTraceEventType.TraceEventTypeError);
 					return helper ;
 				}				            
                 finally
@@ -144,8 +144,8 @@ namespace GarriFen.Core
         /// </summary>
         /// <param name="db"></param>
         /// <param name="idbConn"></param>
-        /// <param trueName="idbTran"></param>
-        /// <param trueName="modeldata"></param>
+        /// <param name="idbTran"></param>
+        /// <param name="modeldata"></param>
         /// <returns></returns>
         private DBResult SaveHead(List<DbCommand> cmdList, Database db, IDbConnection idbConn, IDbTransaction
            idbTran, ModelObjectBase modeldata)
@@ -328,7 +328,7 @@ namespace GarriFen.Core
 
 				helper.Success = true;
 				helper.Message = "删除数据成功";
-                Logging.LoggingUtil.Write(helper.Message, "General", Logging.LoggingUtil.EmTraceEventType.TraceEventTypeInformation);
+                Logging.LoggingUtil.Write(helper.Message, Logging.LoggingCategory.General, Logging.LoggingUtil.EmTraceEventType.TraceEventTypeInformation);
 				return helper;
 			}
 			catch(Exception e)
@@ -337,7 +337,7 @@ namespace GarriFen.Core
 				helper.Success = false;					
 				if (!(e is ModelDbException))
 					helper.Message = e.ToString();
-                Logging.LoggingUtil.Write(e.ToString(), "General", Logging.LoggingUtil.EmTraceEventType.TraceEventTypeError);
+                Logging.LoggingUtil.Write(e.ToString(), Logging.LoggingCategory.General, Logging.LoggingUtil.EmTraceEventType.TraceEventTypeError);
 				return helper ;
 			}				            
 			finally
