@@ -52,13 +52,13 @@ namespace GarriFen.Tests
         [Fact]
         public void SaveInsertsUpdatesAndDeletesHeadWithBodies()
         {
-            TestDb.Clean("J1");
+            TestDb.Clean("SAVE");
             ModelObjectDB mdb = new ModelObjectDB();
-            OrderHead head = TestDb.NewBill("J1", 1, 2);
+            OrderHead head = TestDb.NewBill("SAVE", 1, 2);
             head.BodyList[0][1].BodyList = null;
             DBResult r = mdb.Save(head);
             Assert.True(r.Success, r.Message);
-            Assert.Equal(2, Count("t_order_body", "J1"));
+            Assert.Equal(2, Count("t_order_body", "SAVE"));
 
             head.DbOperationType = DbOperationType.DbotUpd;
             head.Customer = "changed";
@@ -67,41 +67,41 @@ namespace GarriFen.Tests
             head.BodyList[0][1].DbOperationType = DbOperationType.DbotDel;
             r = mdb.Save(new List<ModelObjectBase> { head });
             Assert.True(r.Success, r.Message);
-            Assert.Equal("changed", TestDb.Scalar("select Customer from t_order_head where BillNo='J1'"));
-            Assert.Equal("x", TestDb.Scalar("select group_concat(Goods) from t_order_body where BillNo='J1'"));
+            Assert.Equal("changed", TestDb.Scalar("select Customer from t_order_head where BillNo='SAVE'"));
+            Assert.Equal("x", TestDb.Scalar("select group_concat(Goods) from t_order_body where BillNo='SAVE'"));
 
             head.DbOperationType = DbOperationType.DbotDel;
             head.BodyList[0][0].DbOperationType = DbOperationType.DbotDel;
             Assert.True(mdb.Save(head).Success);
-            Assert.Equal(0, Count("t_order_head", "J1") + Count("t_order_body", "J1"));
+            Assert.Equal(0, Count("t_order_head", "SAVE") + Count("t_order_body", "SAVE"));
         }
 
         [Fact]
         public void SaveRollsBackWhenABodyFails()
         {
-            TestDb.Clean("J1F");
-            DBResult r = new ModelObjectDB().Save(TestDb.NewBill("J1F", 1, 1));
+            TestDb.Clean("DUP");
+            DBResult r = new ModelObjectDB().Save(TestDb.NewBill("DUP", 1, 1));
             Assert.False(r.Success);
             Assert.Contains("保存出现异常!", r.Message);
-            Assert.Equal(0, Count("t_order_head", "J1F"));
+            Assert.Equal(0, Count("t_order_head", "DUP"));
             Assert.Equal("没有输入任何需要修改的数据", new ModelObjectDB().Save((ModelObjectBase)null).Message);
         }
 
         [Fact]
         public void DeleteRunsExtraStatementsAndDeleteInOneTransaction()
         {
-            TestDb.Clean("J2");
+            TestDb.Clean("DEL");
             ModelObjectDB mdb = new ModelObjectDB();
-            OrderHead head = TestDb.NewBill("J2", 1);
+            OrderHead head = TestDb.NewBill("DEL", 1);
             Assert.True(mdb.Save(head).Success);
 
-            DBResult r = mdb.Delete(head, "delete from t_order_body where BillNo='J2'", "delete from no_such_table");
+            DBResult r = mdb.Delete(head, "delete from t_order_body where BillNo='DEL'", "delete from no_such_table");
             Assert.False(r.Success);
-            Assert.Equal(1, Count("t_order_body", "J2"));
+            Assert.Equal(1, Count("t_order_body", "DEL"));
 
-            r = mdb.Delete(head, "delete from t_order_body where BillNo='J2'");
+            r = mdb.Delete(head, "delete from t_order_body where BillNo='DEL'");
             Assert.True(r.Success, r.Message);
-            Assert.Equal(0, Count("t_order_head", "J2") + Count("t_order_body", "J2"));
+            Assert.Equal(0, Count("t_order_head", "DEL") + Count("t_order_body", "DEL"));
             Assert.Equal("没有输入任何需要修改的数据", mdb.Delete(null).Message);
         }
 
@@ -119,10 +119,10 @@ namespace GarriFen.Tests
         public void LoggingWritesMessageCategoryPriorityAndSeverity()
         {
             string file = Path.Combine(AppContext.BaseDirectory, "garrifen.log");
-            LoggingUtil.Write("j6-a", LoggingCategory.Trace, LoggingPriority.High);
-            Assert.EndsWith("\tInformation\t3\tTrace\tj6-a", File.ReadAllLines(file).Last());
-            LoggingUtil.Write("j6-b", LoggingCategory.General, LoggingPriority.Low, TraceEventType.Warning);
-            Assert.EndsWith("\tWarning\t1\tGeneral\tj6-b", File.ReadAllLines(file).Last());
+            LoggingUtil.Write("log-a", LoggingCategory.Trace, LoggingPriority.High);
+            Assert.EndsWith("\tInformation\t3\tTrace\tlog-a", File.ReadAllLines(file).Last());
+            LoggingUtil.Write("log-b", LoggingCategory.General, LoggingPriority.Low, TraceEventType.Warning);
+            Assert.EndsWith("\tWarning\t1\tGeneral\tlog-b", File.ReadAllLines(file).Last());
 
             new ModelObjectDB().Save(new List<ModelObjectBase>());
             Assert.EndsWith("\tInformation\t2\tGeneral\t数据保存成功", File.ReadAllLines(file).Last());
